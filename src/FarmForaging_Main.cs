@@ -179,6 +179,7 @@ namespace ForageAtTheFarm
 
             Dictionary<string, List<string>> newAreasToInclude = new Dictionary<string, List<string>>();
             bool newAreasToIncludeConfig = false;
+            this.locList.Clear();
             foreach (KeyValuePair<string, List<string>> pair in this.ModConfig.areasToInclude)
             {
                 // Only names the game resolves are added to locList, so unknown areas are never
@@ -199,8 +200,6 @@ namespace ForageAtTheFarm
                 }
                 else
                 {
-                    // locList is never cleared, so loading a save again in the same session adds
-                    // the names again and those areas get a second pass each day.
                     locList.Add(templocation.Name);
                 }
                 // Prefixing changes the key, so the dictionary is rebuilt rather than edited while
