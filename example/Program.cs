@@ -56,18 +56,12 @@ namespace ForageAtTheFarm.Example
                 : x >= 10 && x < 20 && y >= 10 && y < 20 ? "Dirt"
                 : x >= 40 && x < 50 && y >= 40 && y < 48 ? "Water"
                 : "Grass");
-            for (int x = 10; x < 20; x++)
+            // Dirt is diggable, and the pond's tiles are water.
+            foreach (Tile tile in map.GetLayer("Back").Tiles)
             {
-                for (int y = 10; y < 20; y++)
+                if (tile.Properties.TryGetValue("Type", out string type) && type != "Grass")
                 {
-                    map.GetLayer("Back").Tiles[x, y].Properties["Diggable"] = "T";
-                }
-            }
-            for (int x = 40; x < 50; x++)
-            {
-                for (int y = 40; y < 48; y++)
-                {
-                    map.GetLayer("Back").Tiles[x, y].Properties["Water"] = "T";
+                    tile.Properties[type == "Dirt" ? "Diggable" : "Water"] = "T";
                 }
             }
             for (int x = 58; x < 67; x++)
