@@ -335,9 +335,9 @@ namespace ForageAtTheFarm
         /// </summary>
         private List<Microsoft.Xna.Framework.Vector2> formCoordinatesList(GameLocation loc)
         {
-            // Starts with tile (0,0), so the list is never empty and Random.Next always has a
-            // range; that tile is still tested before spawning.
-            List<Microsoft.Xna.Framework.Vector2> availableСoordinates = new List<Microsoft.Xna.Framework.Vector2> { new Vector2(0, 0)};
+            // Starts with tile (-1,-1), off the map, so the list is never empty and Random.Next
+            // always has a range; that tile never passes the test before spawning.
+            List<Microsoft.Xna.Framework.Vector2> availableСoordinates = new List<Microsoft.Xna.Framework.Vector2> { new Vector2(-1, -1)};
             // Seeded with (0,0), so that tile is always counted as excluded.
             List<Microsoft.Xna.Framework.Vector2> areasToExclude = new List<Microsoft.Xna.Framework.Vector2> { new Vector2(0, 0) };
 
@@ -429,7 +429,7 @@ namespace ForageAtTheFarm
 
             if (ModConfig.verbose)
             {
-                // The count includes the seed tile (0,0) in both lists.
+                // The counts include the seed tiles (-1,-1) and (0,0) of the two lists.
                 this.Monitor.Log($"Number of 'spawnable' tiles at {loc.Name}: {availableСoordinates.Count} with {areasToExclude.Count} tiles excluded", LogLevel.Debug);
             }
             return availableСoordinates;
