@@ -278,7 +278,7 @@ namespace ForageAtTheFarm
                 {
                     GameLocation loc = Game1.getLocationFromName(s);
 
-                    List<Microsoft.Xna.Framework.Vector2> availableСoordinates = formCoordinatesList(loc);
+                    List<Microsoft.Xna.Framework.Vector2> availableCoordinates = formCoordinatesList(loc);
 
                     if (ModConfig.verbose) this.Monitor.Log($"Number of items to try at {loc.Name}: {numOfItems}", LogLevel.Debug);
                     int totalSpawned = 0;
@@ -291,26 +291,26 @@ namespace ForageAtTheFarm
                         if (Game1.random.NextDouble() < this.ModConfig.chance + Game1.dailyLuck * Game1.random.Next(0,2) )
                         {
                             // Select a random position on the map
-                            int coordNum = Game1.random.Next(0, availableСoordinates.Count);
-                            Microsoft.Xna.Framework.Vector2 selectedCoord = availableСoordinates[coordNum];
+                            int coordNum = Game1.random.Next(0, availableCoordinates.Count);
+                            Microsoft.Xna.Framework.Vector2 selectedCoord = availableCoordinates[coordNum];
                             // The last coordinate is never removed, so indexing stays valid; it
                             // may be picked again.
-                            if(availableСoordinates.Count>1)
+                            if(availableCoordinates.Count>1)
                             {
-                                availableСoordinates.RemoveAt(coordNum);
+                                availableCoordinates.RemoveAt(coordNum);
                             }
 
                             // if coordinates are not suitable - change selectedCoord, but throw away after 10 tries
                             int ifCoordsUnsuitable = 0;
                             // Up to 10 redraws; it stops early when one coordinate is left.
-                            while (!isTileSuitableForForage(loc, selectedCoord) && ifCoordsUnsuitable < 10 && availableСoordinates.Count>1)
+                            while (!isTileSuitableForForage(loc, selectedCoord) && ifCoordsUnsuitable < 10 && availableCoordinates.Count>1)
                             {
                                 ifCoordsUnsuitable = ifCoordsUnsuitable + 1;
-                                coordNum = Game1.random.Next(0, availableСoordinates.Count);
-                                selectedCoord = availableСoordinates[coordNum];
-                                if (availableСoordinates.Count > 1)
+                                coordNum = Game1.random.Next(0, availableCoordinates.Count);
+                                selectedCoord = availableCoordinates[coordNum];
+                                if (availableCoordinates.Count > 1)
                                 {
-                                    availableСoordinates.RemoveAt(coordNum);
+                                    availableCoordinates.RemoveAt(coordNum);
                                 }
                             }
 
@@ -337,7 +337,7 @@ namespace ForageAtTheFarm
         {
             // Starts with tile (-1,-1), off the map, so the list is never empty and Random.Next
             // always has a range; that tile never passes the test before spawning.
-            List<Microsoft.Xna.Framework.Vector2> availableСoordinates = new List<Microsoft.Xna.Framework.Vector2> { new Vector2(-1, -1)};
+            List<Microsoft.Xna.Framework.Vector2> availableCoordinates = new List<Microsoft.Xna.Framework.Vector2> { new Vector2(-1, -1)};
             // Seeded with (0,0), so that tile is always counted as excluded.
             List<Microsoft.Xna.Framework.Vector2> areasToExclude = new List<Microsoft.Xna.Framework.Vector2> { new Vector2(0, 0) };
 
@@ -397,7 +397,7 @@ namespace ForageAtTheFarm
                                 Vector2 tile = new Vector2(x, y);
                                 if (!areasToExclude.Contains(tile) && isTileSuitableForForage(loc, tile))
                                 {
-                                    availableСoordinates.Add(tile);
+                                    availableCoordinates.Add(tile);
                                 }
                             }
                         }
@@ -420,7 +420,7 @@ namespace ForageAtTheFarm
                             Vector2 tile = new Vector2((float)x, (float)y);
                             if (!areasToExclude.Contains(tile) && isTileSuitableForForage(loc, tile))
                             {
-                                availableСoordinates.Add(tile);
+                                availableCoordinates.Add(tile);
                             }
                         }
                     }
@@ -430,9 +430,9 @@ namespace ForageAtTheFarm
             if (ModConfig.verbose)
             {
                 // The counts include the seed tiles (-1,-1) and (0,0) of the two lists.
-                this.Monitor.Log($"Number of 'spawnable' tiles at {loc.Name}: {availableСoordinates.Count} with {areasToExclude.Count} tiles excluded", LogLevel.Debug);
+                this.Monitor.Log($"Number of 'spawnable' tiles at {loc.Name}: {availableCoordinates.Count} with {areasToExclude.Count} tiles excluded", LogLevel.Debug);
             }
-            return availableСoordinates;
+            return availableCoordinates;
         }
 
         /// <summary>
