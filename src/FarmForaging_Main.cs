@@ -187,7 +187,7 @@ namespace ForageAtTheFarm
                 GameLocation templocation = Game1.getLocationFromName(pair.Key);
                 string nameOfLocation = pair.Key;
                 List<string> coordinates = pair.Value;
-                if( (templocation == null) )
+                if (templocation == null)
                 {
                     this.Monitor.Log($"Location name '{pair.Key}' is wrong!", LogLevel.Warn);
                     // The prefix is added once; an entry already marked stays as is and is not
@@ -223,7 +223,7 @@ namespace ForageAtTheFarm
                 GameLocation templocation = Game1.getLocationFromName(pair.Key);
                 string nameOfLocation = pair.Key;
                 List<string> coordinates = pair.Value;
-                if ((templocation == null))
+                if (templocation == null)
                 {
                     this.Monitor.Log($"Location name '{pair.Key}' is wrong!", LogLevel.Warn);
                     if (!nameOfLocation.Contains("ERROR!"))
@@ -417,7 +417,7 @@ namespace ForageAtTheFarm
                         // suitability check rejects it.
                         for (int y = 0; y <= loc.Map.Layers[0].LayerHeight; y++)
                         {
-                            Vector2 tile = new Vector2((float)x, (float)y);
+                            Vector2 tile = new Vector2(x, y);
                             if (!areasToExclude.Contains(tile) && isTileSuitableForForage(loc, tile))
                             {
                                 availableCoordinates.Add(tile);
@@ -529,11 +529,11 @@ namespace ForageAtTheFarm
             // Built only to read its Name for the log below.
             StardewValley.Object forageItem = new StardewValley.Object(itemID, 1);
             loc.dropObject(
-                new StardewValley.Object(position, itemID, (string)null, false, true, false, true),
-                position * (float)Game1.tileSize,
+                new StardewValley.Object(position, itemID, null, false, true, false, true),
+                position * Game1.tileSize,
                 Game1.viewport,
                 true,
-                (Farmer)null
+                null
                 );
 
             if (ModConfig.verbose) this.Monitor.Log($"Spawned {forageItem.Name} at {loc.Name} at {position.X},{position.Y}", LogLevel.Debug);
