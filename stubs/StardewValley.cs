@@ -159,10 +159,10 @@ namespace StardewValley
             (this.Name, this.category) = Items.TryGetValue(parentSheetIndex, out var item) ? item : ("Error Item", 0);
         }
 
-        public Object(Vector2 tileLocation, int parentSheetIndex, string Givenname, bool canBeSetDown, bool canBeGrabbed, bool isHoedirt, bool isSpawnedObject)
+        public Object(Vector2 tileLocation, int parentSheetIndex, string givenName, bool canBeSetDown, bool canBeGrabbed, bool isHoedirt, bool isSpawnedObject)
             : this(parentSheetIndex, 1)
         {
-            this.Name = Givenname ?? this.Name;
+            this.Name = givenName ?? this.Name;
             this.IsSpawnedObject = isSpawnedObject;
         }
 
